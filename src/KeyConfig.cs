@@ -38,6 +38,13 @@ public class KeyConfig : MonoBehaviour
 		awaitKey=-1;
 	}
 
+	//Button callback: the next key pressed goes to slot i
+	public void StartAssign(int i)
+	{
+		if(hotkeys.Length <= i) System.Array.Resize(ref hotkeys, i+1);
+		awaitKey=i;
+	}
+
 	void Update()
 	{
 		for(int i=0; i<values.Length; i++)

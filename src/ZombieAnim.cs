@@ -20,6 +20,10 @@ public class ZombieAnim : MonoBehaviour
     public bool flipToFaceLeft = true;
 
     public int phase; // 0 = idle, 1 = walking, 2 = idle 2, 3 = surprised, 4 = hurt, 5 = coming out of the ground
+    public static class Phase
+    {
+        public const int RUSHING = 5;
+    }
     float timer;
     float idle2Timer, idle2Hold;
     float surpriseTimer;

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class Ending
+{
+	public static void Build()
+	{
+	}
+}

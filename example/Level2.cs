@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class Level2
+{
+	public static void Build()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class Level3
+{
+	public static void Build()
+	{
+	}
+}

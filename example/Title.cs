@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class Title
+{
+	public static void Build()
+	{
+	}
+}
