@@ -91,6 +91,11 @@ public static class Common
 		lv.camFollow.parallaxBG = new[] { Kit.Obj("Background", lv.camera.transform, 0, 0).Sprite("background") };
 		lv.camFollow.parallaxSpeed = new[] { 0.05f };
 
+		var ambience = Kit.Obj("Ambience").Audio("ambience", 30);
+		ambience.loop = true;
+		ambience.Play();
+		ambience.gameObject.Add<PausableAudio>();
+
 		lv.player = Player(playerX, playerY);
 		lv.camFollow.follow.Add(lv.player.transform);
 
@@ -113,7 +118,9 @@ public static class Common
 		float[] xs = { 20, 140, -20, -140, -260 };
 		cm.buttons = new RectTransform[5];
 		for (int i = 0; i < 5; i++) cm.buttons[i] = (RectTransform)Kit.Button(controls.transform, names[i], null, null, null, xs[i], 40).transform;
-		((RectTransform)cm.buttons[0]).sizeDelta = new Vector2(100, 100);
+		cm.buttons[0].sizeDelta = new Vector2(100, 100);
+		cm.buttons[3].gameObject.SetActive(false);
+		cm.buttons[4].gameObject.SetActive(false);
 		cm.subButtons = new[] { Kit.Obj("ShootIcon", cm.buttons[3]), Kit.Obj("TalkIcon", cm.buttons[3]) };
 		cm.pressScale = 1.2f;
 		var focus = lv.hud.Add<UnpauseFocuser>();

@@ -28,7 +28,7 @@ public static class Host
 				Physics2D.IgnoreLayerCollision(a, b);
 		Scenes.Register();
 		Prefabs.Build();
-		Engine.LoadScene(0);
+		Engine.LoadScene(Environment.GetEnvironmentVariable("START_SCENE") is string s ? int.Parse(s) : 0);
 	}
 
 	/// <summary>Runs frames holding the given keys.</summary>
@@ -106,6 +106,7 @@ public static class Host
 		sb.AppendLine(F("{0} active={1} position={2} scale={3}", go.name, go.activeInHierarchy, go.transform.position, go.transform.localScale));
 		foreach (var c in go.GetComponents<Component>())
 		{
+			if (c.GetType() == typeof(Transform)) continue;
 			sb.Append("  " + c.GetType().Name + ":");
 			for (Type t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(UnityEngine.EventSystems.UIBehaviour); t = t.BaseType)
 			{

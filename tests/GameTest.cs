@@ -26,6 +26,7 @@ public abstract class GameTest : IDisposable
 	protected static GameObject Find(string name) => Host.Find(name);
 	protected static T Get<T>(string name) where T : Component => Host.Find(name).GetComponent<T>();
 	protected static Platformer2D Player => Platformer2D.list[0];
+	protected static int Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 
 	public void Dispose()
 	{
