@@ -11,5 +11,7 @@ public static class Program
 		Console.WriteLine(Host.Status());
 		string line;
 		while (!Application.quitRequested && (line = Console.ReadLine()) != null) Console.WriteLine(Host.Run(line));
+		// The window closes: the engine saves the prefs on quit.
+		PlayerPrefs.Save();
 	}
 }
