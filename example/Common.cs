@@ -139,7 +139,10 @@ public static class Common
 		var go = Kit.Obj("Player", null, x, y);
 		go.layer = Kit.PlayerLayer;
 		go.Sprite("playerIdle");
+		// Her sprites face left: a negative x scale faces her right.
+		go.transform.localScale = new Vector3(-1, 1, 1);
 		var p = go.Add<Platformer2D>();
+		p.flipToFaceLeft = false;
 		var shooter = go.Add<Shooter>();
 		var anim = go.Add<PlayerAnim>();
 		go.Add<SpriteMask>().enabled = false;
@@ -154,7 +157,7 @@ public static class Common
 		p.auKO = Kit.Clip("sfxKO");
 		shooter.shootInterval = new[] { 0.3f, 0.5f };
 		shooter.noMoveInterval = new[] { 0.15f, 0.3f };
-		shooter.shotOrigin = new[] { new Vector2(0.6f, 0.1f), new Vector2(0.6f, 0.1f) };
+		shooter.shotOrigin = new[] { new Vector2(-0.6f, 0.1f), new Vector2(-0.6f, 0.1f) };
 		shooter.inaccuracy = new[] { 0.05f, 0.2f };
 		shooter.pellets = new[] { 1, 3 };
 		shooter.flyback = new[] { 0f, 3f };

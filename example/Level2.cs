@@ -8,10 +8,6 @@ public static class Level2
 	public static void Build()
 	{
 		var lv = Common.LevelScene("musicLevel2", -10, -6, 100, 20, -5, 1);
-		// The player's sprites face left (scale x -1 faces right), as the shotgun's flyback needs: see the report.
-		lv.player.flipToFaceLeft = false;
-		lv.player.transform.localScale = new Vector3(-1, 1, 1);
-		lv.player.GetComponent<Shooter>().shotOrigin = new[] { new Vector2(-0.6f, 0.1f), new Vector2(-0.6f, 0.1f) };
 		Kit.Box("Ground", -14, -2, 36, 0);
 		Kit.Box("WallLeft", -15, 0, -14, 12);
 		Kit.Box("UpperFloor", 36, -2, 105, Upper - 0.02f); // a hair below the elevator's stop, so riders step off
