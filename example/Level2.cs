@@ -8,6 +8,7 @@ public static class Level2
 	public static void Build()
 	{
 		var lv = Common.LevelScene("musicLevel2", -10, -6, 100, 20, -5, 1);
+		lv.player.GetComponent<Shooter>().gun = 1;
 		Kit.Box("Ground", -14, -2, 36, 0);
 		Kit.Box("WallLeft", -15, 0, -14, 12);
 		Kit.Box("UpperFloor", 36, -2, 105, Upper - 0.02f); // a hair below the elevator's stop, so riders step off

@@ -206,6 +206,6 @@ public class Level2Tests : GameTest
 		Assert.True(Player.transform.position.x < 3);
 		Assert.False(Find("Hunter").activeSelf);
 		Assert.False(Globals.me.cutsceneCanvas.activeSelf);
-		Assert.Equal(0, Shooter.unlockedGuns);
+		Assert.Equal(1, Shooter.unlockedGuns);
 	}
 }

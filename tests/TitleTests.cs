@@ -102,13 +102,14 @@ public class TitleTests : GameTest
 		Globals.lastCheckPoint = 2;
 		Platformer2D.lastHp = 1;
 		Shooter.unlockedGuns = 2;
-		Run("click Level3");
+		Run("click Level2");
 		Assert.Equal(-1, Transitions.inProgress);
 		for (int i = 0; i < 120 && Scene == 1; i++) Frames(1);
-		Assert.Equal(4, Scene);
+		Assert.Equal(3, Scene);
 		Assert.Equal(-1, Globals.lastCheckPoint);
 		Assert.Equal(5, Platformer2D.lastHp);
-		Assert.Equal(0, Shooter.unlockedGuns);
+		// The carried guns are dropped: level 2 starts with its own gun 1.
+		Assert.Equal(1, Shooter.unlockedGuns);
 	}
 
 	[Fact]
