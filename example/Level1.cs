@@ -1,11 +1,113 @@
 using UnityEngine;
 
+/// <summary>Level 1 up to x = 60: a wall, water, a pit, an NPC, the cat, then idle zombies behind a pit; Level1Script adds the rest.</summary>
 public static class Level1
 {
 	public static void Build()
 	{
 		var lv = Common.LevelScene("musicLevel1", -10, -6, 130, 10, 0, 1);
-		Kit.Box("Ground", -10, -2, 130, 0);
+		var player = lv.player.transform;
+		Kit.Box("WallLeft", -11, -2, -10, 10);
+		Kit.Box("Ground", -11, -2, 10, 0);
+		Kit.Box("Wall", 5, 0, 6, 1.5f);
+		Kit.Box("WaterBed", 10, -2, 18, -1.5f);
+		Kit.Box("Bank", 18, -2, 22, 0);
+		Kit.Box("GroundNPC", 25, -2, 45, 0);
+		Kit.Box("GroundZombies", 47, -2, 60, 0);
+		Kit.Box("PitFloor", -10, -10, 60, -9);
+
+		// Water: one tile a unit; its sound plays from the start (as on awake) while Globals sets its volume.
+		var water = Kit.Obj("Water", null, 10, -1);
+		var au = lv.globals.auWater = water.Audio("sfxWater");
+		au.loop = true;
+		au.volume = 0;
+		au.Play();
+		for (int i = 0; i < 8; i++)
+		{
+			var tile = Kit.Trigger("WaterTile" + i, i + 0.5f, 0, 1, 1, water.transform);
+			tile.Sprite("water0");
+			var wt = tile.Add<WaterTile>();
+			wt.sprite = Kit.Sprs("water", 4);
+			wt.minSpeed = 2;
+			wt.maxSpeed = 12;
+			wt.speedDecay = 10;
+		}
+
+		// The NPC: the first talk points the way and lights the sign, later talks repeat the second.
+		var npc = Kit.Obj("NPC", null, 29, 3);
+		npc.Sprite("npcIdle0");
+		var idle = npc.Add<PropAnim>();
+		idle.isAnimated = true;
+		idle.sprAnim = Kit.Sprs("npcIdle", 2);
+		idle.speedAnim = 2;
+		npc.Add<NPCSpeakPrompt>().customText = "Talk";
+		Globals.DropOnGround(npc.transform, new Vector2(0, -1));
+		var sign = Kit.Obj("Sign", null, 31, 1).Add<PropAnim>();
+		sign.gameObject.Sprite("signArrow0");
+		sign.isAnimated = sign.isBlinking = true;
+		sign.sprAnim = Kit.Sprs("signArrow", 2);
+		sign.speedAnim = 4;
+		sign.blinkPeriod = 0.5f;
+		sign.enabled = false;
+		var first = Scenario(npc, Kit.Arr("Oh, hello there!", "Have you seen my cat?", "It ran east. Mind the zombies!", ""),
+			Kit.Arr(npc.transform, player, npc.transform, npc.transform));
+		first.direction = new[] { -1f };
+		first.sprite = new[] { Kit.Spr("npcWave"), Kit.Spr("playerAsk"), Kit.Spr("npcPoint"), null };
+		first.music = new[] { Kit.Clip("musicNPC", 60), null, null, Kit.Clip("musicLevel1", 120) };
+		first.anims = new[] { ScenarioSimple.AnimSwitch.DisableBefore, ScenarioSimple.AnimSwitch.TempDisable };
+		first.RunOnCompletion = new MonoBehaviour[] { sign };
+		Scenario(npc, Kit.Arr("Go on, east!"), Kit.Arr(npc.transform));
+
+		// Her line on spotting the cat, not replayed after a checkpoint.
+		var spot = Kit.Trigger("CatSpotTrigger", 31, 4, 1, 10).AddComponent<TogglerTrigger>();
+		spot.objects = new[] { Kit.Obj("CatSpotted") };
+		spot.action = TogglerTrigger.Action.RunScenario;
+		spot.fireOnce = true;
+		Scenario(spot.objects[0], Kit.Arr("Is that my cat over there?!"), new Transform[0]).skipIfCheckPointLoaded = 0;
+
+		// Level1Script appends its checkpoints to these.
+		lv.globals.checkPoints = new[] { Common.CheckPoint("CheckPoint0", 33, 1), Common.CheckPoint("CheckPoint1", 42, 1) };
+
+		var cat = Kit.Obj("Cat", null, 38, 2).Add<Cat>();
+		cat.gameObject.Sprite("catIdle0");
+		cat.gameObject.Audio();
+		cat.gameObject.Add<BoxCollider2D>().isTrigger = true;
+		cat.sprIdle = Kit.Sprs("catIdle", 2);
+		cat.speedIdle = 2;
+		cat.sprMeow = Kit.Sprs("catMeow", 3);
+		cat.speedMeow = 6;
+		cat.sprPurrCustom = Kit.Sprs("catPurr", 2);
+		cat.speedPurrCustom = 4;
+		cat.auMeow = Kit.Clips("sfxMeow", 2);
+		cat.auPurr = Kit.Clip("sfxPurr", 3);
+		cat.minMeowPitch = 0.9f;
+		cat.remeowIntervals = new[] { 3f, 5f };
+		cat.endRemeowIfPetted = true;
+		Globals.DropOnGround(cat.transform, new Vector2(0, -0.5f));
+
+		// Idle zombies past the second pit: one that chases the player falls in.
+		foreach (var (name, x) in new[] { ("ZombieA", 51f), ("ZombieB", 55f) })
+		{
+			var z = Object.Instantiate(Prefabs.zombie, new Vector3(x, 2, 0), Quaternion.identity);
+			z.name = name;
+			Globals.DropOnGround(z.transform, new Vector2(0, -1));
+		}
+
 		Level1Script.Build(lv);
+	}
+
+	/// <summary>A talk on go, off until started; speakers left null are the player.</summary>
+	static ScenarioSimple Scenario(GameObject go, string[] lines, Transform[] speakers)
+	{
+		var s = go.Add<ScenarioSimple>();
+		s.line = lines;
+		s.speaker = speakers;
+		s.sprite = new Sprite[0];
+		s.anims = new ScenarioSimple.AnimSwitch[0];
+		s.direction = new float[0];
+		s.music = new AudioClip[0];
+		s.RunOnCompletion = new MonoBehaviour[0];
+		s.enabled = false;
+		return s;
 	}
 }
