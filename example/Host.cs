@@ -28,7 +28,7 @@ public static class Host
 				Physics2D.IgnoreLayerCollision(a, b);
 		Scenes.Register();
 		Prefabs.Build();
-		Engine.LoadScene(Environment.GetEnvironmentVariable("START_SCENE") is string s ? int.Parse(s) : 0);
+		Engine.LoadScene(0);
 	}
 
 	/// <summary>Runs frames holding the given keys.</summary>

@@ -173,4 +173,34 @@ public class CoreTests : GameTest
 		Frames(1);
 		Assert.Equal(2, canvas.scaleFactor, 3);
 	}
+
+	[Fact]
+	public void OpenTitleMenuTakesEscapeAndItsPanelsFollowTheirLayout()
+	{
+		Frames(1);
+		Frames(1, KeyCode.Space);
+		Frames(5);
+		var menu = (RectTransform)Find("MainMenu").transform;
+		var accordion = (RectTransform)Find("MenuAccordion").transform;
+		Assert.InRange(accordion.sizeDelta.y, 1, 279);
+		Assert.Equal(accordion.sizeDelta.y + 20, menu.sizeDelta.y);
+		var image = menu.GetComponent<Image>();
+		var sprite = image.sprite;
+		Frames(30);
+		Assert.Equal(300, menu.sizeDelta.y);
+		Assert.NotEqual(sprite, image.sprite);
+
+		Run("click Levels");
+		var levels = Find("LevelsMenu").transform;
+		var arrow = Get<Image>("LevelsArrow");
+		float y = levels.position.y;
+		var blinks = new System.Collections.Generic.HashSet<bool>();
+		for (int i = 0; i < 60; i++) { Frames(1); blinks.Add(arrow.enabled); }
+		Assert.True(levels.position.y < y);
+		Assert.Equal(2, blinks.Count);
+		Frames(1, KeyCode.Escape);
+		Assert.False(levels.gameObject.activeSelf);
+		Assert.False(Globals.paused);
+		Assert.False(Find("PauseMenu(Clone)").activeSelf);
+	}
 }

@@ -78,7 +78,7 @@ public class Level1Tests : GameTest
 		Assert.InRange(Changes(tile, 30), 0, 1);
 		Jump(60, R);
 		Assert.InRange(Pos.x, 10.5f, 17.5f);
-		Assert.Single(Engine.Objects.Where(g => g.name == "Splash(Clone)"));
+		Assert.Single(Engine.Objects, g => g.name == "Splash(Clone)");
 		Assert.True(au.volume > 0.5f);
 		Assert.InRange(Changes(Get<SpriteRenderer>("WaterTile" + (int)(Pos.x - 10)), 30), 4, 7);
 		Frames(120);
@@ -125,7 +125,7 @@ public class Level1Tests : GameTest
 		Assert.False(npc.GetComponent<PropAnim>().enabled);
 		Assert.False(bubble.isComplete);
 		Assert.StartsWith("<color=black>Oh, h", bubble.text.text);
-		Assert.Equal(bubble.transform.position.x, 29, 3);
+		Assert.Equal(29, bubble.transform.position.x, 3);
 		Frames(1, K.Return);
 		Assert.Equal("<color=black>Oh, hello there!</color>", bubble.text.text);
 		Frames(1);
