@@ -191,7 +191,8 @@ public class Level1Tests : GameTest
 		Frames(65, R);
 		Assert.False(Player.petting);
 		Assert.Equal(5, Player.hp);
-		Assert.Equal(16, Find("HeartsParticles").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+		var hearts = Find("HeartsParticles").transform;
+		Assert.Equal(16, Enumerable.Range(0, hearts.childCount).Count(i => hearts.GetChild(i).gameObject.activeSelf));
 		Until(() => Pos.x < 29.5f, 200, L);
 		Frames(60);
 		Until(() => cat.phase == 1, 200, R);

@@ -22,7 +22,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
@@ -53,7 +52,7 @@ namespace UnityEngine
 		{
 			m_touches = new Touch[points.Length];
 			for (int i = 0; i < points.Length; i++)
-				m_touches[i] = new Touch { fingerId = i, position = points[i], phase = i < lastTouchCount ? TouchPhase.Stationary : TouchPhase.Began };
+				m_touches[i] = new Touch { position = points[i], phase = i < lastTouchCount ? TouchPhase.Stationary : TouchPhase.Began };
 		}
 
 		internal static void EndFrame()

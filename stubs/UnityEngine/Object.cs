@@ -56,7 +56,6 @@ namespace UnityEngine
 			foreach (Type t in types) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
 		}
 
-		public GameObject gameObject => this;
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy => m_active && !destroyed && (transform.parent == null ? !isAsset : transform.parent.gameObject.activeInHierarchy);
 
@@ -111,7 +110,7 @@ namespace UnityEngine
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[NonSerialized] Transform m_parent;
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -119,14 +118,14 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 
 		public Transform parent { get => m_parent; set => SetParent(value, true); }
-		public Transform root => m_parent == null ? this : m_parent.root;
+		internal Transform root => m_parent == null ? this : m_parent.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int i) => children[i];
 		public Quaternion rotation { get => Quaternion.identity; set { } }
 		public Quaternion localRotation { get => Quaternion.identity; set { } }
 
 		/// <summary>The product of its own and its ancestors' scales.</summary>
-		public Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale);
+		internal Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale);
 
 		public Vector3 position
 		{
@@ -169,8 +168,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-
-		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 	}
 
 	public class RectTransform : Transform
@@ -195,7 +192,7 @@ namespace UnityEngine
 				else Engine.SendDisable(this);
 			}
 		}
-		public bool isActiveAndEnabled => m_enabled && !destroyed && gameObject.activeInHierarchy;
+		internal bool isActiveAndEnabled => m_enabled && !destroyed && gameObject.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -214,7 +211,6 @@ namespace UnityEngine
 			Engine.Step(c);
 			return c;
 		}
-		public void StopAllCoroutines() => coroutines.Clear();
 
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Pending { owner = this, method = methodName, at = Time.time + time });
 	}

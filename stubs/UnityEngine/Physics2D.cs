@@ -11,7 +11,7 @@ namespace UnityEngine
 		public bool isTrigger;
 		public Vector2 offset;
 		internal virtual Vector2 Size => Vector2.zero;
-		public Rigidbody2D attachedRigidbody
+		internal Rigidbody2D attachedRigidbody
 		{
 			get { for (Transform t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody2D>(); if (rb) return rb; } return null; }
 		}
@@ -30,7 +30,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 		internal override Vector2 Size => size;
 	}
 
@@ -44,7 +44,7 @@ namespace UnityEngine
 	/// <summary>Taken as its bounding box.</summary>
 	public class CapsuleCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 		internal override Vector2 Size => size;
 	}
 
@@ -59,7 +59,6 @@ namespace UnityEngine
 	public struct ContactPoint2D
 	{
 		public Vector2 point, normal;
-		public Collider2D collider;
 	}
 
 	public struct ContactFilter2D
@@ -285,7 +284,7 @@ namespace UnityEngine
 			Vector2 point = new Vector2(Mathf.Clamp(c.x, omin.x, omax.x), Mathf.Clamp(c.y, omin.y, omax.y));
 			if (normal.y != 0) point.y = normal.y > 0 ? omax.y : omin.y;
 			else point.x = normal.x > 0 ? omax.x : omin.x;
-			rb.contacts.Add(new ContactPoint2D { point = point, normal = normal, collider = other });
+			rb.contacts.Add(new ContactPoint2D { point = point, normal = normal });
 		}
 
 		static void Triggers(List<Collider2D> all)

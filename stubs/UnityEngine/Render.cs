@@ -64,7 +64,6 @@ namespace UnityEngine
 
 		float Played => played + (playing && !paused ? Time.unscaledTime - since : 0);
 		public bool isPlaying => playing && !paused && clip != null && (loop || Played < clip.length);
-		public float time => clip == null || !playing ? 0 : loop ? Played % clip.length : System.Math.Min(Played, clip.length);
 
 		public void Play() { playing = true; paused = false; played = 0; since = Time.unscaledTime; }
 		public void Stop() { playing = paused = false; played = 0; }

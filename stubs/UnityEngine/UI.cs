@@ -77,7 +77,6 @@ namespace UnityEngine.UI
 		public ScreenMatchMode screenMatchMode { get => m_ScreenMatchMode; set => m_ScreenMatchMode = value; }
 		public Vector2 referenceResolution { get => m_ReferenceResolution; set => m_ReferenceResolution = value; }
 		public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set => m_MatchWidthOrHeight = value; }
-		public float referencePixelsPerUnit { get; private set; } = 100;
 
 		protected virtual void OnEnable() { HandleScaleWithScreenSize(); }
 		protected virtual void Update() { HandleScaleWithScreenSize(); }
@@ -93,6 +92,6 @@ namespace UnityEngine.UI
 			if (canvas) canvas.scaleFactor = scaleFactor;
 		}
 
-		protected void SetReferencePixelsPerUnit(float value) { referencePixelsPerUnit = value; }
+		protected void SetReferencePixelsPerUnit(float value) { m_ReferencePixelsPerUnit = value; }
 	}
 }
