@@ -112,4 +112,19 @@ public static class Kit
 	}
 
 	public static T[] Arr<T>(params T[] items) => items;
+
+	/// <summary>A talk on go, off until started; speakers left null are the player.</summary>
+	public static ScenarioSimple Talk(GameObject go, string[] lines, params Transform[] speakers)
+	{
+		var s = go.AddComponent<ScenarioSimple>();
+		s.line = lines;
+		s.speaker = speakers;
+		s.sprite = new Sprite[0];
+		s.anims = new ScenarioSimple.AnimSwitch[0];
+		s.direction = new float[0];
+		s.music = new AudioClip[0];
+		s.RunOnCompletion = new MonoBehaviour[0];
+		s.enabled = false;
+		return s;
+	}
 }

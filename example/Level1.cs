@@ -49,21 +49,21 @@ public static class Level1
 		sign.speedAnim = 4;
 		sign.blinkPeriod = 0.5f;
 		sign.enabled = false;
-		var first = Scenario(npc, Kit.Arr("Oh, hello there!", "Have you seen my cat?", "It ran east. Mind the zombies!", ""),
+		var first = Kit.Talk(npc, Kit.Arr("Oh, hello there!", "Have you seen my cat?", "It ran east. Mind the zombies!", ""),
 			Kit.Arr(npc.transform, player, npc.transform, npc.transform));
 		first.direction = new[] { -1f };
 		first.sprite = new[] { Kit.Spr("npcWave"), Kit.Spr("playerAsk"), Kit.Spr("npcPoint"), null };
 		first.music = new[] { Kit.Clip("musicNPC", 60), null, null, Kit.Clip("musicLevel1", 120) };
 		first.anims = new[] { ScenarioSimple.AnimSwitch.DisableBefore, ScenarioSimple.AnimSwitch.TempDisable };
 		first.RunOnCompletion = new MonoBehaviour[] { sign };
-		Scenario(npc, Kit.Arr("Go on, east!"), Kit.Arr(npc.transform));
+		Kit.Talk(npc, Kit.Arr("Go on, east!"), npc.transform);
 
 		// Her line on spotting the cat, not replayed after a checkpoint.
 		var spot = Kit.Trigger("CatSpotTrigger", 31, 4, 1, 10).AddComponent<TogglerTrigger>();
 		spot.objects = new[] { Kit.Obj("CatSpotted") };
 		spot.action = TogglerTrigger.Action.RunScenario;
 		spot.fireOnce = true;
-		Scenario(spot.objects[0], Kit.Arr("Is that my cat over there?!"), new Transform[0]).skipIfCheckPointLoaded = 0;
+		Kit.Talk(spot.objects[0], Kit.Arr("Is that my cat over there?!")).skipIfCheckPointLoaded = 0;
 
 		// Level1Script appends its checkpoints to these.
 		lv.globals.checkPoints = new[] { Common.CheckPoint("CheckPoint0", 33, 1), Common.CheckPoint("CheckPoint1", 42, 1) };
@@ -94,20 +94,5 @@ public static class Level1
 		}
 
 		Level1Script.Build(lv);
-	}
-
-	/// <summary>A talk on go, off until started; speakers left null are the player.</summary>
-	static ScenarioSimple Scenario(GameObject go, string[] lines, Transform[] speakers)
-	{
-		var s = go.Add<ScenarioSimple>();
-		s.line = lines;
-		s.speaker = speakers;
-		s.sprite = new Sprite[0];
-		s.anims = new ScenarioSimple.AnimSwitch[0];
-		s.direction = new float[0];
-		s.music = new AudioClip[0];
-		s.RunOnCompletion = new MonoBehaviour[0];
-		s.enabled = false;
-		return s;
 	}
 }

@@ -79,15 +79,10 @@ public static class Level1Script
 		pol.activates = new[] { ambulance };
 
 		var steps = Kit.Obj("CopSteps", scene.transform, 0, 0, false);
-		var talk = steps.Add<ScenarioSimple>();
-		talk.enabled = false;
-		talk.line = new[] { "Evening, miss. Nothing to see here.", "But officer, the dead are walking!" };
-		talk.speaker = new[] { cop.transform, null };
+		var talk = Kit.Talk(steps, Kit.Arr("Evening, miss. Nothing to see here.", "But officer, the dead are walking!"), cop.transform, null);
 		talk.direction = new[] { -1f, 1 };
 		talk.anims = new[] { ScenarioSimple.AnimSwitch.None, ScenarioSimple.AnimSwitch.DisableBefore };
 		talk.reenableAnimsAtEnd = false;
-		talk.sprite = new Sprite[0];
-		talk.music = new AudioClip[0];
 		talk.RunOnCompletion = new MonoBehaviour[] { pol };
 		var ask = Step(steps, 0.5f, false, talk);
 		ask.askForContinue = true;
@@ -130,15 +125,7 @@ public static class Level1Script
 		Toggler("BarricadeTrigger", 115.5f, TogglerTrigger.Action.Deactivate, TogglerTrigger.Sound.OnlyIfWorked, false, null, barricade);
 		var radio = Kit.Obj("Radio", null, 118, 0.5f);
 		radio.Sprite("radio");
-		var news = radio.Add<ScenarioSimple>();
-		news.enabled = false;
-		news.line = new[] { "...all units, the dead are walking downtown..." };
-		news.speaker = new[] { radio.transform };
-		news.sprite = new Sprite[0];
-		news.anims = new ScenarioSimple.AnimSwitch[0];
-		news.direction = new float[0];
-		news.music = new AudioClip[0];
-		news.RunOnCompletion = new MonoBehaviour[0];
+		Kit.Talk(radio, Kit.Arr("...all units, the dead are walking downtown..."), radio.transform);
 		Toggler("RadioTrigger", 117, TogglerTrigger.Action.RunScenario, TogglerTrigger.Sound.OnlyIfWorked, true, null, radio);
 	}
 

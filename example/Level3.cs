@@ -43,16 +43,8 @@ public static class Level3
 		hc.duration = 1;
 		hc.manipulateTransform = b.transform;
 		hc.velocityTransform = new Vector3(-4, 0, 0);
-		var talk = b.Add<ScenarioSimple>();
-		talk.line = new[] { "Nobody touches my time machine!", "Then come and stop me." };
-		talk.speaker = new[] { b.transform, null };
-		talk.sprite = new Sprite[0];
-		talk.anims = new ScenarioSimple.AnimSwitch[0];
-		talk.direction = new float[0];
-		talk.music = new AudioClip[0];
-		talk.RunOnCompletion = new MonoBehaviour[0];
+		var talk = Kit.Talk(b, Kit.Arr("Nobody touches my time machine!", "Then come and stop me."), b.transform, null);
 		talk.skipIfCheckPointLoaded = 0;
-		talk.enabled = false;
 		hc.RunOnCompletion = new MonoBehaviour[] { talk };
 
 		boss.shield = new SpriteRenderer[2];
