@@ -188,6 +188,27 @@ public static class Common
 		return a;
 	}
 
+	/// <summary>A cat that meows near the player and heals her when petted.</summary>
+	public static Cat Cat(GameObject go)
+	{
+		go.Sprite("catIdle0");
+		go.Audio();
+		go.Add<BoxCollider2D>().isTrigger = true;
+		var cat = go.Add<Cat>();
+		cat.sprIdle = Kit.Sprs("catIdle", 2);
+		cat.speedIdle = 2;
+		cat.sprMeow = Kit.Sprs("catMeow", 3);
+		cat.speedMeow = 6;
+		cat.sprPurrCustom = Kit.Sprs("catPurr", 2);
+		cat.speedPurrCustom = 4;
+		cat.auMeow = Kit.Clips("sfxMeow", 2);
+		cat.auPurr = Kit.Clip("sfxPurr", 3);
+		cat.minMeowPitch = 0.9f;
+		cat.remeowIntervals = new[] { 3f, 5f };
+		cat.endRemeowIfPetted = true;
+		return cat;
+	}
+
 	/// <summary>A checkpoint trigger; list them in globals.checkPoints in the order met.</summary>
 	public static Transform CheckPoint(string name, float x, float y) => Kit.Trigger(name, x, y, 1, 4).AddComponent<CheckPointTrigger>().transform;
 }

@@ -68,21 +68,7 @@ public static class Level1
 		// Level1Script appends its checkpoints to these.
 		lv.globals.checkPoints = new[] { Common.CheckPoint("CheckPoint0", 33, 1), Common.CheckPoint("CheckPoint1", 42, 1) };
 
-		var cat = Kit.Obj("Cat", null, 38, 2).Add<Cat>();
-		cat.gameObject.Sprite("catIdle0");
-		cat.gameObject.Audio();
-		cat.gameObject.Add<BoxCollider2D>().isTrigger = true;
-		cat.sprIdle = Kit.Sprs("catIdle", 2);
-		cat.speedIdle = 2;
-		cat.sprMeow = Kit.Sprs("catMeow", 3);
-		cat.speedMeow = 6;
-		cat.sprPurrCustom = Kit.Sprs("catPurr", 2);
-		cat.speedPurrCustom = 4;
-		cat.auMeow = Kit.Clips("sfxMeow", 2);
-		cat.auPurr = Kit.Clip("sfxPurr", 3);
-		cat.minMeowPitch = 0.9f;
-		cat.remeowIntervals = new[] { 3f, 5f };
-		cat.endRemeowIfPetted = true;
+		var cat = Common.Cat(Kit.Obj("Cat", null, 38, 2));
 		Globals.DropOnGround(cat.transform, new Vector2(0, -0.5f));
 
 		// Idle zombies past the second pit: one that chases the player falls in.

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Level3
 {
-	static GameObject syvabex;
+	static GameObject syvabex, cat;
 
 	public static void Build()
 	{
@@ -86,11 +86,12 @@ public static class Level3
 		boss.firstElevatorPanel = lifts[0].panel.gameObject;
 		boss.doors = new[] { Door("ZombieDoor1", 6, 9, Prefabs.zombie, "zombieMockup", "doorPanel"), Door("ZombieDoor2", 10, 9, Prefabs.zombie, "zombieMockup", "doorPanel") };
 		boss.doorInterval = 5;
-		// The last defeat opens the wall on floor 3 to the ending.
+		// The first retreat lets a cat out on floor 1; the last defeat opens the wall on floor 3 to the ending.
+		if (!cat) cat = Prefabs.Asset("Cat", go => Common.Cat(go));
 		var wall = Door("EndWall", 16, 26, null, null, null);
 		wall.doorOpen[0] = new Vector3(0, 4, 0);
 		wall.lingerOpen = 0;
-		boss.catDoors = new ZombieDoor[] { null, null, wall };
+		boss.catDoors = new[] { Door("CatDoor", 13, 8.5f, cat, "catMockup", "doorPanel"), null, wall };
 		boss.startMusic = Kit.Clip("musicBoss", 120);
 
 		Rally(boss, 1, 16, 9.5f);

@@ -69,6 +69,8 @@ public class Level3Tests : GameTest
 		Assert.True(Shoot(() => boss.retreating));
 		Assert.Equal(1, boss.phase);
 		Assert.True(boss.shieldBlinker[0].enabled);
+		// Its retreat lets a cat out on the floor above.
+		Assert.True(Until(() => Find("Cat(Clone)"), 120));
 
 		RideUp(8);
 		Assert.True(Until(() => !boss.retreating, 300, KeyCode.LeftArrow));
