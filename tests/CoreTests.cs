@@ -73,7 +73,7 @@ public class CoreTests : GameTest
 		Frames(1, KeyCode.Escape);
 		Frames(20);
 		Run("click Quit");
-		for (int i = 0; i < 120 && Scene == 2; i++) Frames(1);
+		Until(() => Scene != 2, 120);
 		Assert.Equal(0, Scene);
 	}
 

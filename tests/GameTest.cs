@@ -23,6 +23,13 @@ public abstract class GameTest : IDisposable
 
 	protected static void Frames(int n, params KeyCode[] keys) => Host.Frames(n, keys);
 	protected static string Run(string command) => Host.Run(command);
+
+	/// <summary>Runs frames holding keys until the condition holds; false if it never does within max frames.</summary>
+	protected static bool Until(Func<bool> done, int max, params KeyCode[] keys)
+	{
+		for (int i = 0; i < max && !done(); i++) Frames(1, keys);
+		return done();
+	}
 	protected static GameObject Find(string name) => Host.Find(name);
 	protected static T Get<T>(string name) where T : Component => Host.Find(name).GetComponent<T>();
 	protected static Platformer2D Player => Platformer2D.list[0];

@@ -18,11 +18,7 @@ public class Level1Tests : GameTest
 	}
 
 	/// <summary>Runs frames holding keys until the condition holds; fails if it never does.</summary>
-	static void Until(Func<bool> done, int max, params K[] keys)
-	{
-		for (int i = 0; i < max && !done(); i++) Frames(1, keys);
-		Assert.True(done());
-	}
+	static void Reach(Func<bool> done, int max, params K[] keys) => Assert.True(Until(done, max, keys));
 
 	static Vector3 Pos => Player.transform.position;
 	static string Sprite(string name) => Get<SpriteRenderer>(name).sprite.name;
@@ -60,7 +56,7 @@ public class Level1Tests : GameTest
 		Frames(20);
 		Assert.StartsWith("playerIdleGun0_", Sprite("Player"));
 		Assert.False(Find("ArrowRight").activeSelf);
-		Until(() => Pos.x < -9.4f, 300, L);
+		Reach(() => Pos.x < -9.4f, 300, L);
 		Assert.Equal(1, Player.transform.localScale.x);
 		Assert.Equal(-10 + 5 * 16f / 9, cam.position.x, 3);
 		Assert.True(Find("ArrowRight").activeSelf);
@@ -107,11 +103,11 @@ public class Level1Tests : GameTest
 		var prompt = Find("NPCPrompt(Clone)");
 		var first = npc.GetComponents<ScenarioSimple>();
 		Jump(60, R);
-		Until(() => Pos.x > 13, 100, R);
+		Reach(() => Pos.x > 13, 100, R);
 		Jump(60, R);
 		Assert.False(prompt.activeSelf);
 		Jump(60, R);
-		Until(() => prompt.activeSelf, 100, R);
+		Reach(() => prompt.activeSelf, 100, R);
 		Assert.InRange(Pos.x, 27, 29);
 		Frames(1, K.Return);
 		Assert.True(first[0].enabled);
@@ -152,7 +148,7 @@ public class Level1Tests : GameTest
 		Assert.False(bubble.gameObject.activeSelf);
 		for (int talk = 0; talk < 2; talk++)
 		{
-			Until(() => prompt.activeSelf, 10);
+			Reach(() => prompt.activeSelf, 10);
 			Frames(1, K.Space);
 			Frames(10);
 			Assert.True(first[1].enabled);
@@ -161,7 +157,7 @@ public class Level1Tests : GameTest
 			Assert.False(first[1].enabled);
 		}
 		var spot = Get<ScenarioSimple>("CatSpotted");
-		Until(() => spot.enabled, 100, R);
+		Reach(() => spot.enabled, 100, R);
 		Frames(45, R);
 		Assert.InRange(Pos.x, 30, 30.3f);
 		Assert.Equal("<color=black>Is that my cat over there?!</color>", bubble.text.text);
@@ -176,11 +172,11 @@ public class Level1Tests : GameTest
 		var au = cat.GetComponent<AudioSource>();
 		Frames(5);
 		Assert.Equal(0, cat.phase);
-		Until(() => cat.phase == 1, 10, R);
+		Reach(() => cat.phase == 1, 10, R);
 		Assert.InRange(Pos.x, 33f, 33.2f);
 		Assert.StartsWith("sfxMeow", au.clip.name);
 		Assert.Equal(-1, cat.transform.localScale.x);
-		Until(() => Player.petting, 100, R);
+		Reach(() => Player.petting, 100, R);
 		Assert.Equal(new Vector3(37.25f, 1, 0), Pos);
 		Assert.Equal(-1, Player.transform.localScale.x);
 		Frames(60, R);
@@ -193,9 +189,9 @@ public class Level1Tests : GameTest
 		Assert.Equal(5, Player.hp);
 		var hearts = Find("HeartsParticles").transform;
 		Assert.Equal(16, Enumerable.Range(0, hearts.childCount).Count(i => hearts.GetChild(i).gameObject.activeSelf));
-		Until(() => Pos.x < 29.5f, 200, L);
+		Reach(() => Pos.x < 29.5f, 200, L);
 		Frames(60);
-		Until(() => cat.phase == 1, 200, R);
+		Reach(() => cat.phase == 1, 200, R);
 		Assert.InRange(Pos.x, 33f, 33.2f);
 	}
 
@@ -208,16 +204,16 @@ public class Level1Tests : GameTest
 		string Shown() => string.Concat(hearts.Select(h => h.sprite.name == "heartFull" ? "F" : h.sprite.name == "heartEmpty" ? "E" : "B"));
 		Frames(35);
 		Assert.Equal("FFFEE", Shown());
-		Until(() => Player.hp == 5, 200, R);
+		Reach(() => Player.hp == 5, 200, R);
 		Frames(12);
 		Assert.Equal("BBBBB", Shown());
 		Frames(120);
 		Assert.Equal("FFFFF", Shown());
-		Until(() => Player.hp == 0, 300, R);
+		Reach(() => Player.hp == 0, 300, R);
 		Assert.Equal("FFFFF", Shown());
 		Frames(2);
 		Assert.Equal("EEEEE", Shown());
-		Until(() => Shown() == "FFFFF", 20);
+		Reach(() => Shown() == "FFFFF", 20);
 		Frames(80);
 		Assert.Equal("EEEEE", Shown());
 	}
@@ -233,26 +229,26 @@ public class Level1Tests : GameTest
 		Assert.True(a.GetComponent<BodyDynamic2D>().grounded);
 		Assert.Equal(1, a.transform.position.y, 1);
 		float dir = a.lastDir;
-		Until(() => a.lastDir != dir, 700);
+		Reach(() => a.lastDir != dir, 700);
 		Assert.Equal(a.lastDir, a.transform.localScale.x);
-		Until(() => a.lastDir == -1, 700);
+		Reach(() => a.lastDir == -1, 700);
 		Frames(45);
-		Until(() => a.surpriseTimer > 0, 60, R);
+		Reach(() => a.surpriseTimer > 0, 60, R);
 		Assert.True(Find("ZombieA").transform.GetChild(0).GetComponent<SpriteRenderer>().enabled);
 		Assert.Equal(0, a.GetComponent<BodyDynamic2D>().targetVelocity);
 		Frames(70);
 		Assert.Equal(-2, a.GetComponent<BodyDynamic2D>().targetVelocity);
-		Until(() => a.hp <= 0, 300);
+		Reach(() => a.hp <= 0, 300);
 		Assert.True(a.transform.position.y < -6);
-		Until(() => !a, 300);
+		Reach(() => !a, 300);
 
-		Until(() => b.hp == 2, 60, K.Space);
-		Until(() => b.hp <= 0, 60, K.Space);
+		Reach(() => b.hp == 2, 60, K.Space);
+		Reach(() => b.hp <= 0, 60, K.Space);
 		Frames(2);
 		Assert.Equal(Kit.DeadZombie, b.gameObject.layer);
 		Assert.StartsWith("zombieHurt", Sprite("ZombieB"));
 		Assert.Equal(1, b.transform.position.y, 1);
-		Until(() => !b, 100);
+		Reach(() => !b, 100);
 		Assert.Equal(5, Player.hp);
 	}
 
@@ -265,18 +261,18 @@ public class Level1Tests : GameTest
 		Frames(28, R);
 		Jump(6, R);
 		Assert.InRange(Pos.x, 47.5f, 50f);
-		Until(() => a.hp <= 0, 120, K.Space);
-		Until(() => Pos.x > a.transform.position.x, 60, R);
+		Reach(() => a.hp <= 0, 120, K.Space);
+		Reach(() => Pos.x > a.transform.position.x, 60, R);
 		Assert.True(a);
 		Assert.Equal(5, Player.hp);
-		Until(() => Player.hp < 5, 200, R);
+		Reach(() => Player.hp < 5, 200, R);
 		Assert.Equal(4, Player.hp);
 		Assert.True(Player.stunned > 0 && Player.invincible > 2);
 		Assert.Equal(-4, Player.targetVelocity);
 		Assert.True(Player.velocity.y > 0);
 		var rndr = Player.GetComponent<SpriteRenderer>();
-		Until(() => !rndr.enabled, 60);
-		Until(() => rndr.enabled, 30);
+		Reach(() => !rndr.enabled, 60);
+		Reach(() => rndr.enabled, 30);
 		Frames(100, R);
 		Assert.Equal(4, Player.hp);
 	}
@@ -287,21 +283,21 @@ public class Level1Tests : GameTest
 		Begin(0);
 		Assert.Equal(new Vector3(33, 1, 0), Pos);
 		Assert.True(Player.invincible > 0);
-		Until(() => Globals.lastCheckPoint == 1, 400, R);
+		Reach(() => Globals.lastCheckPoint == 1, 400, R);
 		Assert.InRange(Pos.x, 41, 42);
-		Until(() => Player.hp == 0, 200, R);
+		Reach(() => Player.hp == 0, 200, R);
 		var old = Player;
 		Assert.True(Pos.y < -6);
 		Frames(160);
 		Assert.Equal(-1, Transitions.inProgress);
-		Until(() => Platformer2D.list.Count > 0 && Player != old, 100);
+		Reach(() => Platformer2D.list.Count > 0 && Player != old, 100);
 		Assert.Equal(42, Pos.x);
 		Assert.Equal(5, Player.hp);
 		Assert.True(Player.invincible > 2);
 		Frames(10);
 		Assert.Equal(1, Transitions.inProgress);
 		Assert.Equal("wipeUp", Get<SpriteMask>("Wipe").sprite.name);
-		Until(() => Pos.x < 30, 500, L);
+		Reach(() => Pos.x < 30, 500, L);
 		Assert.False(Get<ScenarioSimple>("CatSpotted").enabled);
 		Assert.False(Globals.me.cutsceneCanvas.activeSelf);
 	}
@@ -310,9 +306,9 @@ public class Level1Tests : GameTest
 	public void CheckPointsOnlyMoveForward()
 	{
 		Begin(1);
-		Until(() => Pos.x < 32, 400, L);
+		Reach(() => Pos.x < 32, 400, L);
 		Assert.Equal(1, Globals.lastCheckPoint);
-		Until(() => Pos.x > 33.5f, 200, R);
+		Reach(() => Pos.x > 33.5f, 200, R);
 		Assert.Equal(1, Globals.lastCheckPoint);
 	}
 
@@ -324,12 +320,12 @@ public class Level1Tests : GameTest
 		Shooter.unlockedGuns = 1;
 		Platformer2D.lastHp = 3;
 		Load(2);
-		Until(() => Pos.x > 128.5f, 1000, R);
+		Reach(() => Pos.x > 128.5f, 1000, R);
 		Frames(30);
 		Assert.True(Pos.x > 130);
 		Assert.Equal(-1, Transitions.inProgress);
 		Assert.Equal(-1, Find("Wipe").transform.localScale.x);
-		Until(() => SceneManager.GetActiveScene().buildIndex == 3, 100);
+		Reach(() => SceneManager.GetActiveScene().buildIndex == 3, 100);
 		Assert.Equal(3, Platformer2D.lastHp);
 		Assert.Equal(1, Shooter.unlockedGuns);
 	}

@@ -8,17 +8,6 @@ public class Level3Tests : GameTest
 {
 	static BossDoctor Boss => Get<BossDoctor>("Boss");
 
-	/// <summary>Runs frames holding keys until the condition holds; false if it never does within max frames.</summary>
-	static bool Until(Func<bool> done, int max, params KeyCode[] keys)
-	{
-		for (int i = 0; i < max; i++)
-		{
-			if (done()) return true;
-			Frames(1, keys);
-		}
-		return done();
-	}
-
 	/// <summary>Faces right (or left) and shoots with Space until the condition holds.</summary>
 	static bool Shoot(Func<bool> done, int rounds = 60, KeyCode face = KeyCode.RightArrow)
 	{

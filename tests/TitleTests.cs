@@ -104,7 +104,7 @@ public class TitleTests : GameTest
 		Shooter.unlockedGuns = 2;
 		Run("click Level2");
 		Assert.Equal(-1, Transitions.inProgress);
-		for (int i = 0; i < 120 && Scene == 1; i++) Frames(1);
+		Until(() => Scene != 1, 120);
 		Assert.Equal(3, Scene);
 		Assert.Equal(-1, Globals.lastCheckPoint);
 		Assert.Equal(5, Platformer2D.lastHp);
