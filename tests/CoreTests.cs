@@ -128,6 +128,10 @@ public class CoreTests : GameTest
 	public void TouchButtonsRunJumpAndShowAsGunsUnlock()
 	{
 		Host.Start(mobile: true, prefsFile: prefs);
+		Frames(60);
+		// A touch is a press: it opens the title menu.
+		Run("touch 600");
+		Assert.True(Find("MainMenu").activeSelf);
 		Load(2, 40);
 		Assert.True(Find("MobileHint").activeSelf);
 		Assert.False(Find("KeyboardHint").activeSelf);

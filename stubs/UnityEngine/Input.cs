@@ -55,9 +55,17 @@ namespace UnityEngine
 				m_touches[i] = new Touch { position = points[i], phase = i < lastTouchCount ? TouchPhase.Stationary : TouchPhase.Began };
 		}
 
+		// A touch also holds the mouse button, as the engine simulates the mouse with touches.
+		static HashSet<KeyCode> Now()
+		{
+			var now = new HashSet<KeyCode>(held);
+			if (m_touches.Length > 0) now.Add(KeyCode.Mouse0);
+			return now;
+		}
+
 		internal static void EndFrame()
 		{
-			last = new HashSet<KeyCode>(held);
+			last = Now();
 			lastTouchCount = m_touches.Length;
 		}
 
@@ -67,9 +75,9 @@ namespace UnityEngine
 		}
 
 		public static Touch[] touches => m_touches;
-		public static bool GetKey(KeyCode key) => held.Contains(key);
-		public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !last.Contains(key);
-		public static bool anyKeyDown { get { foreach (var k in held) if (!last.Contains(k)) return true; return false; } }
+		public static bool GetKey(KeyCode key) => held.Contains(key) || key == KeyCode.Mouse0 && m_touches.Length > 0;
+		public static bool GetKeyDown(KeyCode key) => GetKey(key) && !last.Contains(key);
+		public static bool anyKeyDown { get { foreach (var k in Now()) if (!last.Contains(k)) return true; return false; } }
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
 		static bool Any(string name, int from, System.Func<KeyCode, bool> test)
