@@ -67,6 +67,17 @@ public static class Kit
 		return r;
 	}
 
+	/// <summary>A prop animation cycling frames of the sprite at speed frames a second.</summary>
+	public static PropAnim Animate(this GameObject go, string sprite, int frames, float speed, bool enabled = true)
+	{
+		var a = go.AddComponent<PropAnim>();
+		a.isAnimated = true;
+		a.sprAnim = Sprs(sprite, frames);
+		a.speedAnim = speed;
+		a.enabled = enabled;
+		return a;
+	}
+
 	public static AudioSource Audio(this GameObject go, string clip = null, float length = 1)
 	{
 		var a = go.AddComponent<AudioSource>();

@@ -36,19 +36,14 @@ public static class Level1
 		// The NPC: the first talk points the way and lights the sign, later talks repeat the second.
 		var npc = Kit.Obj("NPC", null, 29, 3);
 		npc.Sprite("npcIdle0");
-		var idle = npc.Add<PropAnim>();
-		idle.isAnimated = true;
-		idle.sprAnim = Kit.Sprs("npcIdle", 2);
-		idle.speedAnim = 2;
+		npc.Animate("npcIdle", 2, 2);
 		npc.Add<NPCSpeakPrompt>().customText = "Talk";
 		Globals.DropOnGround(npc.transform, new Vector2(0, -1));
-		var sign = Kit.Obj("Sign", null, 31, 1).Add<PropAnim>();
-		sign.gameObject.Sprite("signArrow0");
-		sign.isAnimated = sign.isBlinking = true;
-		sign.sprAnim = Kit.Sprs("signArrow", 2);
-		sign.speedAnim = 4;
+		var signObj = Kit.Obj("Sign", null, 31, 1);
+		signObj.Sprite("signArrow0");
+		var sign = signObj.Animate("signArrow", 2, 4, false);
+		sign.isBlinking = true;
 		sign.blinkPeriod = 0.5f;
-		sign.enabled = false;
 		var first = Kit.Talk(npc, Kit.Arr("Oh, hello there!", "Have you seen my cat?", "It ran east. Mind the zombies!", ""),
 			Kit.Arr(npc.transform, player, npc.transform, npc.transform));
 		first.direction = new[] { -1f };

@@ -15,16 +15,13 @@ public static class Level1Script
 		// Props: an animated sign, a crow facing the player, a cloud scrolling on a curve, butterflies gone once passed.
 		var sign = Kit.Obj("NeonSign", null, 65, 2.5f);
 		sign.Sprite("neon0");
-		var pa = sign.Add<PropAnim>();
-		pa.isAnimated = true;
-		pa.sprAnim = Kit.Sprs("neon", 3);
-		pa.speedAnim = 4;
+		sign.Animate("neon", 3, 4);
 		var crow = Kit.Obj("StreetCrow", null, 68, 0.5f);
 		crow.Sprite("crow");
 		crow.Add<PropAnim>().facePlayer = true;
 		var cloud = Kit.Obj("StreetCloud", null, 66, 6);
 		cloud.Sprite("cloud");
-		pa = cloud.Add<PropAnim>();
+		var pa = cloud.Add<PropAnim>();
 		pa.isScrolling = pa.useAnimCurve = true;
 		pa.scrollOffset = new Vector3(4, 0, 0);
 		pa.scrollSpeed = 0.25f;

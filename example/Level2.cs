@@ -78,14 +78,8 @@ public static class Level2
 		go.Add<BoxCollider2D>().size = new Vector2(1, 2);
 		go.Add<Rigidbody2D>().isKinematic = true;
 		go.Add<Body2D>();
-		for (int i = 0; i < 2; i++)
-		{
-			var a = go.Add<PropAnim>();
-			a.isAnimated = true;
-			a.sprAnim = Kit.Sprs(i == 0 ? "hunterWalk" : "hunterRun", 6);
-			a.speedAnim = 10;
-			a.enabled = i == 0;
-		}
+		go.Animate("hunterWalk", 6, 10);
+		go.Animate("hunterRun", 6, 10, false);
 		var h = go.Add<ScenarioHunter>();
 		h.sprHunter = Kit.Sprs("hunterTalk", 2);
 		h.sprBarbara = Kit.Sprs("playerSurprised", 3);

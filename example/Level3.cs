@@ -32,8 +32,8 @@ public static class Level3
 		b.Audio();
 		b.Audio("sfxBossHit");
 		b.Audio("sfxShieldOff");
-		Anim(b, "bossIdle", true);
-		Anim(b, "bossFly", false);
+		b.Animate("bossIdle", 4, 10);
+		b.Animate("bossFly", 4, 10, false);
 		Kit.Obj("barrel", b.transform, -1.2f, 0);
 		Kit.Obj("flash", b.transform).Sprite("bossFlash", false);
 		Kit.Obj("charge", b.transform, -1.2f, 0).Sprite("bossCharge", false);
@@ -109,8 +109,8 @@ public static class Level3
 		});
 		var tm = Kit.Obj("TimeMachine", null, 7, 25.5f);
 		tm.Sprite("timeMachine");
-		Anim(tm, "timeMachineUp", false);
-		Anim(tm, "timeMachineDown", false);
+		tm.Animate("timeMachineUp", 4, 10, false);
+		tm.Animate("timeMachineDown", 4, 10, false);
 		tm.Audio("sfxTimeMachine").loop = true;
 		var voice = Kit.Obj("SyvabexVoice", null, 0, 0, false);
 		voice.Sprite("syvabexVoice");
@@ -155,16 +155,6 @@ public static class Level3
 		var t = new Transform[xy.Length / 2];
 		for (int i = 0; i < t.Length; i++) t[i] = Kit.Obj("Point", null, xy[2 * i], xy[2 * i + 1]).transform;
 		return t;
-	}
-
-	static PropAnim Anim(GameObject go, string sprite, bool on)
-	{
-		var a = go.Add<PropAnim>();
-		a.isAnimated = true;
-		a.sprAnim = Kit.Sprs(sprite, 4);
-		a.speedAnim = 10;
-		a.enabled = on;
-		return a;
 	}
 
 	/// <summary>A retreat elevator resting at y that rises by up, with a call trigger and panel at its foot.</summary>
@@ -215,7 +205,7 @@ public static class Level3
 		bat.explosionPrefab = Prefabs.explosion;
 		bat.sprDestroyed = Kit.Spr("batteryDestroyed");
 		bat.hp = 4;
-		Anim(go, "battery", false);
+		go.Animate("battery", 4, 10, false);
 		go.Add<SpriteMask>().enabled = false;
 		Kit.Obj("flash", go.transform).Sprite("batteryFlash", false);
 		go.Audio("sfxBatteryHit");
