@@ -86,24 +86,21 @@ namespace UnityEngine
 			velocity += force / mass * (mode == ForceMode2D.Impulse ? 1 : Time.fixedDeltaTime);
 		}
 
-		internal List<Collider2D> Colliders()
-		{
-			var l = new List<Collider2D>();
-			foreach (var c in Physics2D.Colliders()) if (c.attachedRigidbody == this) l.Add(c);
-			return l;
-		}
+		/// <summary>The body's own colliders among all the live ones.</summary>
+		internal List<Collider2D> Colliders(List<Collider2D> all) => all.FindAll(c => c.attachedRigidbody == this);
 
 		/// <summary>Sweeps the body's own colliders; the hits come nearest first.</summary>
 		public int Cast(Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance = float.PositiveInfinity)
 		{
 			var hits = new List<RaycastHit2D>();
 			Vector2 dir = direction.normalized;
-			var own = Colliders();
+			var all = Physics2D.Colliders();
+			var own = Colliders(all);
 			foreach (var mine in own)
 			{
 				if (mine.isTrigger) continue;
 				mine.Bounds(out var min, out var max);
-				foreach (var other in Physics2D.Colliders())
+				foreach (var other in all)
 				{
 					if (own.Contains(other) || other.isTrigger && !contactFilter.useTriggers) continue;
 					if (contactFilter.useLayerMask && (contactFilter.layerMask & 1 << other.gameObject.layer) == 0) continue;
@@ -241,7 +238,7 @@ namespace UnityEngine
 				rb.contacts.Clear();
 				if (rb.isKinematic) continue;
 				rb.velocity += gravity * rb.gravityScale * dt;
-				var own = rb.Colliders();
+				var own = rb.Colliders(all);
 				var solid = all.FindAll(c => !c.isTrigger && !own.Contains(c) && Collide(go.layer, c.gameObject.layer));
 				for (int axis = 0; axis < 2; axis++)
 				{
