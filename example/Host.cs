@@ -63,13 +63,18 @@ public static class Host
 			case "focus":
 				Engine.SendFocus(w.Length < 2 || w[1] != "off");
 				break;
+			case "screen":
+				Screen.width = int.Parse(w[1]);
+				Screen.height = int.Parse(w[2]);
+				Engine.Frame(FrameTime);
+				break;
 			case "show":
 				sb.Append(Show(string.Join(" ", w.Skip(1))));
 				break;
 			default:
 				if (!int.TryParse(w[0], out int n)) { sb.AppendLine("unknown command"); break; }
-				var keys = w.Skip(1).Select(k => Enum.TryParse(k, out KeyCode kc) ? kc : KeyCode.None).ToArray();
-				Frames(n, keys);
+				foreach (var k in w.Skip(1).Where(k => !Enum.IsDefined(typeof(KeyCode), k))) sb.AppendLine("unknown key " + k);
+				Frames(n, w.Skip(1).Where(k => Enum.IsDefined(typeof(KeyCode), k)).Select(Enum.Parse<KeyCode>).ToArray());
 				break;
 		}
 		sb.Append(Status());
@@ -107,7 +112,7 @@ public static class Host
 		foreach (var c in go.GetComponents<Component>())
 		{
 			if (c.GetType() == typeof(Transform)) continue;
-			sb.Append("  " + c.GetType().Name + ":");
+			sb.Append("  " + c.GetType().Name + ":" + (c is Behaviour bh ? " enabled=" + bh.enabled : ""));
 			for (Type t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(UnityEngine.EventSystems.UIBehaviour); t = t.BaseType)
 			{
 				const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
@@ -124,6 +129,7 @@ public static class Host
 	{
 		if (v is UnityEngine.Object o) return o ? o.name : "null";
 		if (v == null) return "null";
+		if (v is Material m) return m.mainTextureOffset.ToString();
 		if (v is float f) return f.ToString("0.###", CultureInfo.InvariantCulture);
 		if (v is string s) return "\"" + s + "\"";
 		if (v is IEnumerable e && !(v is Transform))

@@ -77,7 +77,7 @@ public static class Level1Script
 
 		var steps = Kit.Obj("CopSteps", scene.transform, 0, 0, false);
 		var talk = Kit.Talk(steps, Kit.Arr("Evening, miss. Nothing to see here.", "But officer, the dead are walking!"), cop.transform, null);
-		talk.direction = new[] { -1f, 1 };
+		talk.direction = new[] { -1f, -1 };
 		talk.anims = new[] { ScenarioSimple.AnimSwitch.None, ScenarioSimple.AnimSwitch.DisableBefore };
 		talk.reenableAnimsAtEnd = false;
 		talk.RunOnCompletion = new MonoBehaviour[] { pol };

@@ -85,15 +85,15 @@ public class PauseMenu : MonoBehaviour {
 		ExitSub();
 		}
 	/// <summary>
-	/// Closes at most one open submenu and returns true; with none open it starts collapsing the
-	/// panel and returns false.
+	/// Closes at most one open submenu and returns true; with none open it starts collapsing a
+	/// panel that can close and returns false.
 	/// </summary>
 	public bool ExitSub(){
 		foreach(var sub in submenus)if(sub.activeSelf){
 			sub.SetActive(false);
 			return true;
 			}
-		accordionDelta=-1;
+		if(canClose)accordionDelta=-1;
 		return false;
 		}
 	public void Unpause() {

@@ -81,6 +81,9 @@ public class ScenarioHC : MonoBehaviour {
 		this.activated = false;
 		this.timer = 0.0f;
 		this.canContinue = false;
+		if (this.manipulatePlayer) {
+			PlayerManipulation = false;
+		}
 
 		if (this.duration > 0.0f && this.isCutscene) {
 			Globals.ToggleGUI(true, false);

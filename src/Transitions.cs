@@ -24,7 +24,10 @@ public class Transitions : MonoBehaviour
     {
         me = this;
         if (pendingFadeIn != Variant.NONE)
+        {
             StartFade(Type.FADEIN, pendingFadeIn);
+            pendingFadeIn = Variant.NONE;
+        }
     }
 
     void Update()

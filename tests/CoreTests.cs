@@ -97,6 +97,16 @@ public class CoreTests : GameTest
 		Assert.False(Transitions.me.mask.gameObject.activeSelf);
 		Assert.True(Find("HUD").activeSelf);
 		Assert.Equal(Platformer2D.hpMax, Player.hp);
+
+		// Only the reload after a KO fades in: a later restart does not.
+		var old = Globals.me;
+		Frames(1, KeyCode.Escape);
+		Frames(20);
+		Run("click Restart");
+		Assert.True(Until(() => Globals.me != old, 120));
+		Frames(2);
+		Assert.Equal(0, Transitions.inProgress);
+		Assert.False(Transitions.me.mask.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -190,8 +200,12 @@ public class CoreTests : GameTest
 		Assert.Equal(accordion.sizeDelta.y + 20, menu.sizeDelta.y);
 		var image = menu.GetComponent<Image>();
 		var sprite = image.sprite;
+		// Escape during the opening slide pauses over the title but leaves the menu opening.
+		Frames(1, KeyCode.Escape);
 		Frames(30);
 		Assert.Equal(300, menu.sizeDelta.y);
+		Run("click Resume");
+		Frames(30);
 		Assert.NotEqual(sprite, image.sprite);
 
 		Run("click Levels");

@@ -55,6 +55,15 @@ public class Level1ScriptTests : GameTest
 		Assert.False(steps[0].enabled);
 		Assert.True(Get<ScenarioSimple>("CopSteps").enabled);
 		Assert.Equal(80.1f, Player.transform.position.x, 1);
+
+		// A KO while she is steered leaves the scene; the reload's fade-in does not steer her.
+		At("CheckPointCop");
+		Walk(72);
+		Player.hp = 0;
+		Assert.True(Until(() => Transitions.inProgress > 0, 300));
+		float x = Player.transform.position.x;
+		Frames(70);
+		Assert.Equal(x, Player.transform.position.x);
 	}
 
 	[Fact]

@@ -41,10 +41,11 @@ namespace UnityEngine
 			{ "Fire3", new[] { KeyCode.None, KeyCode.LeftShift } },
 		};
 
-		/// <summary>Host side: the keys held this frame.</summary>
+		/// <summary>Host side: the keys held this frame; KeyCode.None is never held.</summary>
 		public static void SetKeys(IEnumerable<KeyCode> keys)
 		{
 			held = new HashSet<KeyCode>(keys);
+			held.Remove(KeyCode.None);
 		}
 
 		/// <summary>Host side: the screen points touched this frame.</summary>
