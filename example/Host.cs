@@ -73,8 +73,9 @@ public static class Host
 				break;
 			default:
 				if (!int.TryParse(w[0], out int n)) { sb.AppendLine("unknown command"); break; }
-				foreach (var k in w.Skip(1).Where(k => !Enum.IsDefined(typeof(KeyCode), k))) sb.AppendLine("unknown key " + k);
-				Frames(n, w.Skip(1).Where(k => Enum.IsDefined(typeof(KeyCode), k)).Select(Enum.Parse<KeyCode>).ToArray());
+				var known = w.Skip(1).ToLookup(k => Enum.IsDefined(typeof(KeyCode), k));
+				foreach (var k in known[false]) sb.AppendLine("unknown key " + k);
+				Frames(n, known[true].Select(Enum.Parse<KeyCode>).ToArray());
 				break;
 		}
 		sb.Append(Status());
