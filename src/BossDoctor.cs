@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Flying boss with three phases (0..2); hpMax, initPoint, roamPoints and the per-phase arrays need
-/// an entry for each phase, and the gun arrays for guns 0 and 1.
+/// an entry for each phase, hpMax and initPoint one more for phase 3 after the last defeat, and
+/// the gun arrays for guns 0 and 1.
 /// </summary>
 public class BossDoctor : MonoBehaviour {
 	private ScenarioHC scenarioHC;

@@ -144,10 +144,10 @@ public class ControlsMobile : MonoBehaviour {
 	}
 
 	private void UpdateVisual (int button, bool pressed) {
-		if (pressScale <= 0f) { return; }
 		// Keeps scaling paired; pressing twice would multiply the height twice.
 		if (btnPressed [button] == pressed) { return; }
 		btnPressed [button] = pressed;
+		if (pressScale <= 0f) { return; }
 		Vector2 scale = buttons [button].sizeDelta;
 		if (pressed) {
 			scale.y *= pressScale;

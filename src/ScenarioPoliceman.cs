@@ -41,6 +41,7 @@ public class ScenarioPoliceman : MonoBehaviour {
 		// The zombie is blinded and silenced so it stays scripted until released at the end.
 		GameObject zgo = this.trap.TriggerMe(this.transform);
 		ZombieAI zai = zgo.GetComponent<ZombieAI>();
+		float moanVol = zai.moanVol;
 		zai.moanVol = 0.0f;
 		zai.noFlipping = true;
 		zai.blind = true;
@@ -187,6 +188,8 @@ public class ScenarioPoliceman : MonoBehaviour {
 		// The zombie is released back to its normal AI only after the gun is handed over.
 		zanim.enabled = true;
 		zai.blind = false;
+		zai.noFlipping = false;
+		zai.moanVol = moanVol;
 		btr.GetComponent<Shooter>().gun = 1;
 		Shooter.unlockedGuns = 1;
 

@@ -38,12 +38,11 @@ public class ScenarioZombieTraps : MonoBehaviour
 
         for (int i = 0; i < trap.Length; i++)
         {
-            // delay must be at least as long as trap. Crossing is tested as prev < t <= now so
-            // each trap fires exactly once even across long frames.
+            // delay must be at least as long as trap. Crossing is tested as prev <= t < now so
+            // each trap fires exactly once even across long frames, a delay of 0 on the first.
             float t = delay[i];
-            if (prevTimer < t && timer >= t)
+            if (prevTimer <= t && timer > t)
             {
-                // A delay of 0 never fires, since prevTimer starts at 0 and 0 < 0 is false.
                 trap[i].TriggerMe(null);
             }
         }

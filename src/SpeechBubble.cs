@@ -8,7 +8,7 @@ public class SpeechBubble : MonoBehaviour
 {
     public static SpeechBubble me;
     Transform attachTo;
-    string caption;
+    string caption = string.Empty;
     public Text text;
     public float textSpeed = 40f;
     System.Text.StringBuilder sb;

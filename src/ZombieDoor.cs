@@ -41,9 +41,9 @@ public class ZombieDoor : MonoBehaviour
 		if (isPaused != Globals.paused)
 		{
 			isPaused = Globals.paused;
-			if (isPaused)
+			if (isPaused && au)
 				au.Pause();
-			else
+			else if (au)
 				au.UnPause();
 		}
 

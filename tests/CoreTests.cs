@@ -157,6 +157,12 @@ public class CoreTests : GameTest
 		Frames(1);
 		Assert.True(Find("TouchShoot").activeSelf);
 		Assert.False(Find("TouchSwitch").activeSelf);
+		// With the press scaling turned off, the run buttons still run.
+		Get<ControlsMobile>("Controls").pressScale = 0;
+		x = Player.transform.position.x;
+		for (int i = 0; i < 4; i++) Run("touch 70");
+		Frames(2);
+		Assert.True(Player.transform.position.x < x);
 	}
 
 	[Fact]

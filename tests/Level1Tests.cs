@@ -99,6 +99,8 @@ public class Level1Tests : GameTest
 	public void TalkToNpc()
 	{
 		Begin();
+		// A bubble already active in the scene waits for its first line without error; the talk uses it.
+		Engine.Build(() => UnityEngine.Object.Instantiate(Prefabs.speechBubble));
 		var npc = Find("NPC").transform;
 		var prompt = Find("NPCPrompt(Clone)");
 		var first = npc.GetComponents<ScenarioSimple>();
@@ -115,6 +117,7 @@ public class Level1Tests : GameTest
 		Assert.Equal(0, Player.targetVelocity);
 		Frames(10);
 		var bubble = SpeechBubble.me;
+		Assert.Equal(1, Engine.Objects.Count(g => g.name == "SpeechBubble(Clone)"));
 		Assert.Equal("musicNPC", Music.changeClip.name);
 		Assert.Equal(-1, npc.localScale.x);
 		Assert.Equal("npcWave", Sprite("NPC"));
