@@ -80,8 +80,7 @@ public class BodyDynamic2D : MonoBehaviour {
 			grounded = false;
 			if(rb2d.velocity.y < -maxFallVelocity){
 				Vector2 v = rb2d.velocity;
-				// Matches -maxFallVelocity; both must change together.
-				v.y = -15;
+				v.y = -maxFallVelocity;
 				rb2d.velocity = v;
 			}
 		} else {

@@ -115,7 +115,7 @@ public class Globals : MonoBehaviour
 			else if(exitTo==3)
 			{
 				lastCheckPoint=-1;
-				Platformer2D.lastHp=5;
+				Platformer2D.lastHp=Platformer2D.hpMax;
 				Shooter.unlockedGuns=0;
 				// exitToLevel is 1-based, so level 1 maps to build index validLevelMin.
 				SceneManager.LoadScene(validLevelMin+exitToLevel-1);
@@ -160,7 +160,7 @@ public class Globals : MonoBehaviour
 	public void Restart()
 	{
 		lastCheckPoint=-1;
-		Platformer2D.lastHp=5;
+		Platformer2D.lastHp=Platformer2D.hpMax;
 		SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
 	}
 
@@ -171,7 +171,7 @@ public class Globals : MonoBehaviour
 		{
 			Shooter.unlockedGuns=0;
 			lastCheckPoint=-1;
-			Platformer2D.lastHp=5;
+			Platformer2D.lastHp=Platformer2D.hpMax;
 			SceneManager.LoadScene(0);
 		}
 	}
@@ -197,9 +197,8 @@ public class Globals : MonoBehaviour
 
 	public static void DropOnGround(Transform tr, Vector2 posOffset)
 	{
-		// 256 is the layer mask, one bit, so only that single layer is hit within maxDropDist
-		// below the offset point.
-		if(Physics2D.RaycastNonAlloc((Vector2)tr.position + posOffset, Vector2.down, rHit, maxDropDist, 256) > 0)
+		// Only the terrain layer is hit, within maxDropDist below the offset point.
+		if(Physics2D.RaycastNonAlloc((Vector2)tr.position + posOffset, Vector2.down, rHit, maxDropDist, ZombieAI.terrainMask) > 0)
 		{
 			Rigidbody2D rb=tr.GetComponent<Rigidbody2D>();
 			if(rb)

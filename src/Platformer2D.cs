@@ -227,7 +227,7 @@ public class Platformer2D : Body2D {
 		if(faceDirection) {
 			int face=0;
 			if (targetVelocity > shellRadius)face=1;
-			if (targetVelocity < -0.01f)face= -1;
+			if (targetVelocity < -shellRadius)face= -1;
 			// Facing is reversed while hurt, dead or hanging so the sprite faces where it was hit
 			// from.
 			if(stunned>0 || hp<=0 || gravityModifier==0)face=-face;

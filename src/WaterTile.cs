@@ -47,7 +47,7 @@ public class WaterTile : MonoBehaviour
             {
                 lastSplash = Time.time;
                 Vector3 pos = collision.transform.position;
-                pos.y = transform.position.y + .4375f;
+                pos.y = transform.position.y + Globals.splashOffset;
                 Instantiate(Globals.me.splashPrefab, pos, Quaternion.identity);
             }
         }
