@@ -145,7 +145,7 @@ public class BossDoctor : MonoBehaviour {
 		if(showHp){
 			Vector3 s = hpBarTr.localScale;
 			// Bar scale eases toward hp/hpMax at hpBarSlide per second; 5 of 10 hp targets 0.5.
-			float target = (float)hp / (float)hpMax[phase];
+			float target = (float)hp / hpMax[phase];
 			if(flashTimer > 0){
 				hpBar.color = Color.white;
 			} else {
@@ -335,7 +335,7 @@ public class BossDoctor : MonoBehaviour {
 			} else {
 				// Several pellets spread evenly: 3 pellets with inaccuracy 0.2 get y of -0.2, 0
 				// and 0.2.
-				dir.y = ((float)i/(float)(pelletCount-1)*2 - 1) * inaccuracy[gun];
+				dir.y = ((float)i/(pelletCount-1)*2 - 1) * inaccuracy[gun];
 			}
 			int ind = Bullet.CreateBullet(dir, bulletLifetime[gun], bulletSpeed[gun], true);
 			// Stops when the pool has no bullet, skipping the sound and the cooldown.

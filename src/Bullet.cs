@@ -147,7 +147,7 @@ public class Bullet : MonoBehaviour {
 	public static void InitPool(){
 		poolCurrent = 0;
 		for(int i=0; i<poolMax; i++){
-			GameObject go = GameObject.Instantiate(Globals.me.bulletPrefab) as GameObject;
+			GameObject go = Instantiate(Globals.me.bulletPrefab);
 			pool[i] = go.GetComponent<Bullet>();
 			go.SetActive(false);
 		}

@@ -62,7 +62,7 @@ public class CamFollow : MonoBehaviour {
 			for (int f = 0; f < follow.Count; f++) {
 				target += follow [f].position;
 			}
-			target /= (float)follow.Count;
+			target /= follow.Count;
 			Vector3 delta = target + offset + customOffset - pos;
 			if (follow.Count > 1) {
 				// Several targets reset the blend, so when one remains the camera eases back over

@@ -40,7 +40,7 @@ public class HeartsParticles : MonoBehaviour
 		// harmlessly.
 		for(int i=0; i<me.prtCount; i++)
 		{
-			items[i].transform.position += velocity * Time.deltaTime;
+			items[i].position += velocity * Time.deltaTime;
 			lifetimes[i] -= Time.deltaTime;
 			if(lifetimes[i] < 0) items[i].gameObject.SetActive(false);
 		}
@@ -55,7 +55,7 @@ public class HeartsParticles : MonoBehaviour
 			Transform tr=me.items[i];
 			// spriteBias is the chance of picking sprite 0. At 0.3, about 30% use sprite 0.
 			tr.GetComponent<SpriteRenderer>().sprite = me.sprites[Random.value < me.spriteBias ? 0 : 1];
-			tr.transform.position=pos + Random.insideUnitCircle * me.emitRadius;
+			tr.position=pos + Random.insideUnitCircle * me.emitRadius;
 			me.lifetimes[i]=Random.Range(me.lifetimeMin, me.lifetimeMax);
 			tr.gameObject.SetActive(true);
 		}

@@ -146,7 +146,7 @@ public class ScenarioFactory : MonoBehaviour {
 			}
 
 			for (int i = 0; i < this.rndrBoxes.Length; i++) {
-				Transform box = this.boxes[i].transform;
+				Transform box = this.boxes[i];
 				// Only boxes within 1.5 spacings of centre, the ones in front of a worker, advance
 				// their frames.
 				if (Mathf.Abs(box.localPosition.x) > this.workerDist * 1.5f) {

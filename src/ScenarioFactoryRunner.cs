@@ -51,8 +51,7 @@ public class ScenarioFactoryRunner : MonoBehaviour {
 		this.timer += Time.deltaTime;
 
 		if (this.timer > this.extraDuration) {
-			int i;
-			for (i = 0; i < this.RunOnCompletion.Length; i++) {
+			for (int i = 0; i < this.RunOnCompletion.Length; i++) {
 				if (this.RunOnCompletion[i]) {
 					this.RunOnCompletion[i].enabled = true;
 				}

@@ -106,8 +106,7 @@ public class ScenarioHC : MonoBehaviour {
 				}
 			}
 
-			int i;
-			for (i = 0; i < this.RunOnCompletion.Length; i++) {
+			for (int i = 0; i < this.RunOnCompletion.Length; i++) {
 				if (this.RunOnCompletion[i]) {
 					this.RunOnCompletion[i].enabled = true;
 				}
@@ -198,8 +197,7 @@ public class ScenarioHC : MonoBehaviour {
 
 			Globals.me.cutsceneArrow.SetActive(false);
 
-			int i;
-			for (i = 0; i < this.RunOnCompletion.Length; i++) {
+			for (int i = 0; i < this.RunOnCompletion.Length; i++) {
 				if (this.RunOnCompletion[i]) {
 					this.RunOnCompletion[i].enabled = true;
 				}

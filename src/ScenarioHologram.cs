@@ -57,8 +57,7 @@ public class ScenarioHologram : MonoBehaviour {
 
 		// Strictly greater, so duration 0 still waits for one nonzero frame time.
 		if (this.timer > this.duration) {
-			int i;
-			for (i = 0; i < this.RunOnCompletion.Length; i++) {
+			for (int i = 0; i < this.RunOnCompletion.Length; i++) {
 				if (this.RunOnCompletion[i]) {
 					this.RunOnCompletion[i].enabled = true;
 				}

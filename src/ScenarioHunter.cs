@@ -62,8 +62,7 @@ public class ScenarioHunter : MonoBehaviour {
 
 		spr.sprite = this.sprHunter[0];
 
-		int i;
-		for (i = 0; i < this.lines.Length; i++) {
+		for (int i = 0; i < this.lines.Length; i++) {
 			SpeechBubble.me.Say(this.lines[i], this.transform);
 
 			if (i == this.giveAtLine) {
@@ -142,7 +141,7 @@ public class ScenarioHunter : MonoBehaviour {
 		if (SpeechBubble.me) {
 			SpeechBubble.me.gameObject.SetActive(false);
 		}
-		for (i = 0; i < this.activates.Length; i++) {
+		for (int i = 0; i < this.activates.Length; i++) {
 			if (this.activates[i]) {
 				this.activates[i].SetActive(true);
 			}

@@ -44,19 +44,18 @@ public class ScenarioOutro : MonoBehaviour {
 		Globals.me.cutsceneArrow.SetActive(false);
 
 		yield return new WaitForSeconds(0.25f);
-		int i;
-		for (i = 0; i < this.speakers.Length; i++) {
+		for (int i = 0; i < this.speakers.Length; i++) {
 			this.rndrs[i].sprite = this.thinking[i];
 		}
 
 		yield return new WaitForSeconds(1.4f);
-		for (i = 0; i < this.speakers.Length; i++) {
+		for (int i = 0; i < this.speakers.Length; i++) {
 			this.rndrs[i].sprite = this.original[i];
 		}
 
 		GameObject[] speeches = new GameObject[this.speakers.Length];
        
-		for (i = 0; i < this.speakers.Length; i++) {
+		for (int i = 0; i < this.speakers.Length; i++) {
 			// Each line gets a new bubble, and SpeechBubble.me is expected to point at it. All are
 			// hidden afterwards.
 			speeches[i] = Instantiate(Globals.me.speechBubblePrefab);
@@ -74,7 +73,7 @@ public class ScenarioOutro : MonoBehaviour {
 		Globals.me.cutsceneArrow.SetActive(false);
 
 
-		for (i = 0; i < this.speakers.Length; i++) {
+		for (int i = 0; i < this.speakers.Length; i++) {
 			speeches[i].SetActive(false);
 		}
 
@@ -82,7 +81,7 @@ public class ScenarioOutro : MonoBehaviour {
 		this.GetComponent<BgScrollDown>().enabled = true;
 		KeyWatcher watcher = this.GetComponent<KeyWatcher>();
         	
-		for (i = 0; i < this.caption.Length; i++) {
+		for (int i = 0; i < this.caption.Length; i++) {
 			// delay needs one entry per caption.
 			yield return new WaitForSeconds(this.delay[i]);
             

@@ -180,7 +180,7 @@ public class ScenarioSimple : MonoBehaviour
         }
         else
         {
-            if (Globals.me.cutsceneArrow.activeSelf != false)
+            if (Globals.me.cutsceneArrow.activeSelf)
                 Globals.me.cutsceneArrow.SetActive(false);
             if (wasKeyPressed)
                 SpeechBubble.me.CompleteNow();

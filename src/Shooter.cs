@@ -106,7 +106,7 @@ public class Shooter : MonoBehaviour
                 if (pel == 1)
                     v.y = (Random.value * 2f - 1f) * inaccuracy[gun - 1];
                 else
-                    v.y = ((float)i / (float)(pel - 1) * 2f - 1f) * inaccuracy[gun - 1];
+                    v.y = ((float)i / (pel - 1) * 2f - 1f) * inaccuracy[gun - 1];
 
                 int b = Bullet.CreateBullet(v, bulletLifetime[gun - 1]);
                 // Stops when the bullet pool is full; pellets already made stay in flight and no

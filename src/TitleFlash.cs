@@ -45,7 +45,7 @@ public class TitleFlash : MonoBehaviour
         {
             // f runs 1 to 0 over fadeDur after the child's start; above 1 before it, e.g.
             // delayInit 1, delayPerChild 0.5, fadeDur 1: child 2 at t=2.5 has f=0.5.
-            float f = 1f - (timer - delayPerChild * (float)i - delayInit) / fadeDur;
+            float f = 1f - (timer - delayPerChild * i - delayInit) / fadeDur;
             if (flashes[i])
             {
                 if (f > 0f)

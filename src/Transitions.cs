@@ -108,7 +108,7 @@ public class Transitions : MonoBehaviour
                 direction.y = -1f;
         }
         me.mask.transform.localScale = direction;
-        me.mask.alphaCutoff = (float)(type == Type.FADEIN ? 0 : 1);
+        me.mask.alphaCutoff = type == Type.FADEIN ? 0f : 1f;
         me.mask.gameObject.SetActive(true);
     }
 }

@@ -66,7 +66,7 @@ public class ZombieAI : MonoBehaviour
     {
         // au[3] is assumed to be the digging sound; audio sources are indexed 0 voice, 1 surprise,
         // 2 hit.
-        if (anim.rising == true)
+        if (anim.rising)
             au[3].Play();
         anim.FaceTowards(lastDir);
         yGroundLast = transform.position.y;
