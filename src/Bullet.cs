@@ -69,11 +69,11 @@ public class Bullet : MonoBehaviour {
 				Globals.me.sprBulletNormal.Length;
 		}
 
-		Vector3 del = transform.position + (Vector3)velocity * Time.deltaTime;
+		Vector3 nextPos = transform.position + (Vector3)velocity * Time.deltaTime;
 		LayerMask mask = Globals.me.bulletTargets;
 		if(isEnemy) mask = Globals.me.bulletEnemyTargets;
 		// Casts only along this frame's step so fast bullets cannot pass through thin colliders.
-		if(Physics2D.LinecastNonAlloc(transform.position, del, rHit, mask) > 0){
+		if(Physics2D.LinecastNonAlloc(transform.position, nextPos, rHit, mask) > 0){
 			timer = 0;
 			if(rHit[0].transform.gameObject.layer == terrainLayer){
 				hit = true;
@@ -101,17 +101,17 @@ public class Bullet : MonoBehaviour {
 					zai.GotHit();
 					gameObject.SetActive(false);
 				} else {
-					BossDoctor plt = rHit[0].transform.GetComponent<BossDoctor>();
-					if(plt){
+					BossDoctor boss = rHit[0].transform.GetComponent<BossDoctor>();
+					if(boss){
 						// Before phase 2 the boss takes damage; in phase 2 bullets bounce off and
 						// only the batteries can be damaged.
-						if(plt.phase < 2){
-							plt.hp = Mathf.Max(0, plt.hp - 1);
-							plt.Flash();
+						if(boss.phase < 2){
+							boss.hp = Mathf.Max(0, boss.hp - 1);
+							boss.Flash();
 							gameObject.SetActive(false);
 						} else {
 							hit = true;
-							plt.Flash(false);
+							boss.Flash(false);
 						}
 					} else {
 						BossBattery bat = rHit[0].transform.GetComponent<BossBattery>();
@@ -127,7 +127,7 @@ public class Bullet : MonoBehaviour {
 		}
 
 		// Still moves after a hit, so the hit animation starts at the contact point.
-		transform.position = del;
+		transform.position = nextPos;
 	}
 
 	public static int CreateBullet(Vector2 dir, float life, float speed = flySpeed, bool enemy = false){

@@ -90,7 +90,7 @@ public class Elevator : MonoBehaviour {
 				// midStops are distances measured from the start of the current leg, in ascending
 				// order.
 				if (curStop < midStops.Length && (displace >= midStops [curStop])) {
-					RoundenPosition ();
+					RoundPosition ();
 					timer = intervalMid;
 					velocity = 0f;
 					curStop += 1;
@@ -99,7 +99,7 @@ public class Elevator : MonoBehaviour {
 			// Overshoot is dropped; rounding snaps y to a whole unit, so stop heights should be
 			// whole numbers.
 			if (displace >= maxDisplace) {
-				RoundenPosition ();
+				RoundPosition ();
 				timer = interval;
 				velocity = 0f;
 				curStop = 0;
@@ -156,7 +156,7 @@ public class Elevator : MonoBehaviour {
 		au.pitch = Mathf.Lerp (minPitch, 1f, fade);
 	}
 	
-	private void RoundenPosition () {
+	private void RoundPosition () {
 		Vector3 pos = transform.position;
 		pos.y = Mathf.Round (pos.y);
 		transform.position = pos;

@@ -66,7 +66,7 @@ public class KeyConfig : MonoBehaviour
 
 	public static bool inForbidden(KeyCode key)
 	{
-		foreach(KeyCode fork in KeyConfig.forbidden) if(fork == key) return true;
+		foreach(KeyCode forbiddenKey in KeyConfig.forbidden) if(forbiddenKey == key) return true;
 		return false;
 	}
 

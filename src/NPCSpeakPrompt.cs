@@ -88,11 +88,11 @@ public class NPCSpeakPrompt : MonoBehaviour
 				nearest.transform.localScale=scale;
 
 				//Open scenario
-				ScenarioSimple[] array=GetComponents<ScenarioSimple>();
+				ScenarioSimple[] scenarios=GetComponents<ScenarioSimple>();
 				// Scenarios play in component order, and once the last one is reached it repeats.
-				array[scenarioIndex].enabled=true;
-				waitingFor=array[scenarioIndex];
-				scenarioIndex=Mathf.Min(scenarioIndex+1, array.Length-1);
+				scenarios[scenarioIndex].enabled=true;
+				waitingFor=scenarios[scenarioIndex];
+				scenarioIndex=Mathf.Min(scenarioIndex+1, scenarios.Length-1);
 			}
 
 			softButtonPressed=ControlsMobile.buttonPress[1];

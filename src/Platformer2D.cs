@@ -110,18 +110,18 @@ public class Platformer2D : Body2D {
 		if(hp>0){
 			if(stunned<=0 && noMoveTimer<=0 && !isCutscene){
 				bool shot=false;
-				bool jogPress=Input.GetButton("Jump") || ControlsMobile.buttonPress[1];
+				bool shootPress=Input.GetButton("Jump") || ControlsMobile.buttonPress[1];
 				// While a catch prompt exists, the jump press is swallowed until the button is
 				// released.
 				if(promptCatch!=null) {
-					if(jogPress)jogPress=false;
+					if(shootPress)shootPress=false;
 					else promptCatch=null;
 					}
 				else if(noShootCutscene){
-					if(jogPress)jogPress=false;
+					if(shootPress)shootPress=false;
 					else noShootCutscene=false;
 					}
-				if(shooter.gun>0 && jogPress)shot=shooter.Shoot();
+				if(shooter.gun>0 && shootPress)shot=shooter.Shoot();
 				if(!shot){
 					move.x=Mathf.Clamp(Input.GetAxis("Horizontal") + ControlsMobile.xAxis,-1,1);
 					jump=Input.GetAxisRaw("Vertical");

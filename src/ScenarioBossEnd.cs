@@ -43,11 +43,11 @@ public class ScenarioBossEnd : MonoBehaviour {
 			Transform syvabex=syvabexDoor.spawns[0].transform;
 			CamFollow.me.follow.Add(syvabex);
 			syvabex.GetComponent<SpriteRenderer>().sprite=sprSyvabex[0];
-			Body2D kbody=syvabex.GetComponent<Body2D>();
+			Body2D body=syvabex.GetComponent<Body2D>();
 			// One frame is skipped so the new body can resolve its grounded state before it is
 			// polled.
 			yield return null;
-			while(!kbody.grounded)yield return null;
+			while(!body.grounded)yield return null;
 			CamFollow.me.follow.Remove(syvabex);
 			if(syvabexVoice) {
 				syvabexVoice.position=syvabex.position;

@@ -154,19 +154,19 @@ public class ScenarioHC : MonoBehaviour {
 				}
 
 				if (this.manipulateTransform) {
-					bool store = true;
+					bool keepMoving = true;
 					if (this.untilTransformPassesX != 0.0f) {
 						if (Mathf.Sign(this.manipulateTransform.position.x - this.untilTransformPassesX) != Mathf.Sign(this.xPrevTransform - this.untilTransformPassesX)) {
 							// Once the mark is passed the transform stops moving but is not
 							// clamped back.
-							store = false;
+							keepMoving = false;
 						} else {
 							this.xPrevTransform = this.manipulateTransform.position.x;
 							allowDrags = true;
 						}
 					}
 
-					if (store) {
+					if (keepMoving) {
 						if (this.transformLocal) {
 							this.manipulateTransform.localPosition += this.velocityTransform * Time.deltaTime;
 						} else {

@@ -11,7 +11,6 @@ public class SpeechBubble : MonoBehaviour
     string caption = string.Empty;
     public Text text;
     public float textSpeed = 40f;
-    System.Text.StringBuilder sb;
     float timer;
     public bool isComplete;
     public static string tagBegin = "<color=black>", tagEnd = "</color>";

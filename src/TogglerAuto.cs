@@ -34,17 +34,17 @@ public class TogglerAuto : MonoBehaviour
             {
                 if (action == Action.RunScenario)
                 {
-                    var scenes = obj.GetComponent<ScenarioSimple>();
-                    if (scenes)
+                    var scenario = obj.GetComponent<ScenarioSimple>();
+                    if (scenario)
                     {
                         if (!obj.activeSelf)
                         {
                             obj.SetActive(true);
                             success = true;
                         }
-                        if (!scenes.enabled)
+                        if (!scenario.enabled)
                         {
-                            scenes.enabled = true;
+                            scenario.enabled = true;
                             success = true;
                         }
                     }

@@ -78,11 +78,11 @@ public class ZombieAI : MonoBehaviour
 		{
 			isPaused = Globals.paused;
 			if (isPaused)
-				foreach (AudioSource au in au)
-					au.Pause();
+				foreach (AudioSource source in au)
+					source.Pause();
 			else
-				foreach (AudioSource au in au)
-					au.UnPause();
+				foreach (AudioSource source in au)
+					source.UnPause();
 		}
 
 		if (Globals.paused)

@@ -80,20 +80,20 @@ public class ZombieDoor : MonoBehaviour
                 {
                     SpriteRenderer mock = mockup[i];
                     mock.enabled = false;
-                    GameObject that = Instantiate(zombiePrefab, mock.transform.position, zombiePrefab.transform.localRotation);
-                    spawns[i] = that;
+                    GameObject zombie = Instantiate(zombiePrefab, mock.transform.position, zombiePrefab.transform.localRotation);
+                    spawns[i] = zombie;
                     // Spawned zombies face and notice only the first registered player; the list
                     // must be non-empty.
                     Platformer2D plat = Platformer2D.list[0];
                     if (plat)
                     {
-                        ZombieAnim anim = that.GetComponent<ZombieAnim>();
+                        ZombieAnim anim = zombie.GetComponent<ZombieAnim>();
                         if (anim != null)
                         {
                             float face = plat.transform.position.x - transform.position.x;
                             anim.FaceTowards(face);
                         }
-                        ZombieAI ai = that.GetComponent<ZombieAI>();
+                        ZombieAI ai = zombie.GetComponent<ZombieAI>();
                         if (ai != null)
                         {
                             ai.NoticeMe(plat, true);

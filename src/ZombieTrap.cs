@@ -43,8 +43,8 @@ public class ZombieTrap : MonoBehaviour
 
     public GameObject TriggerMe(Transform target)
     {
-        GameObject maudlin = Instantiate(zombiePrefab, transform.position, zombiePrefab.transform.localRotation);
-        ZombieAnim anim = maudlin.GetComponent<ZombieAnim>();
+        GameObject zombie = Instantiate(zombiePrefab, transform.position, zombiePrefab.transform.localRotation);
+        ZombieAnim anim = zombie.GetComponent<ZombieAnim>();
         anim.rising = true;
         if (target)
         {
@@ -52,7 +52,7 @@ public class ZombieTrap : MonoBehaviour
             anim.FaceTowards(face);
 
             Platformer2D plat = target.GetComponent<Platformer2D>();
-            ZombieAI ai = maudlin.GetComponent<ZombieAI>();
+            ZombieAI ai = zombie.GetComponent<ZombieAI>();
             if (plat != null && ai != null)
             {
                 ai.NoticeMe(plat, true);
@@ -60,6 +60,6 @@ public class ZombieTrap : MonoBehaviour
         }
         // The trap is single-use.
         Destroy(gameObject);
-        return maudlin;
+        return zombie;
     }
 }
